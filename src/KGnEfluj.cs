@@ -84,11 +84,8 @@ namespace KGnEflujBD
             }
             catch (System.TimeoutException e1)
             {
-                InicializaServer();
-
-                result = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result != null ? result : DBNull.Value;
-                
+                // Timeouts are not retried: the service may already have applied the delta.
+                throw new COMException(e1.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -186,7 +183,7 @@ namespace KGnEflujBD
             }
             catch (System.TimeoutException e)
             {
-                // Timeouts are not retried here, unlike AS_ApplyUpdates and AS_GetRecords. The
+                // Timeouts are not retried here, unlike AS_GetRecords. The
                 // caller gets the inactivity text and must log in again.
                 throw new COMException(e.GetType().FullName + Message);
             }
@@ -336,9 +333,13 @@ namespace KGnEflujBD
             this.g_valueA = valueA;
             this.g_valueB = valueB;
 
-            // Each call builds a new wrapper and replaces the current channel. The service
-            // contract requires a session, so a new channel needs ProgramLogin again before other
-            // calls.
+            // Each call aborts the current channel and replaces it with one from a new wrapper. The
+            // service contract requires a session, so a new channel needs ProgramLogin again before
+            // other calls.
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             var factory = new ServiceWrapper<IKGnEflujWCF>(valueA, valueB);
             this.com = factory.Channel;
 
@@ -628,16 +629,8 @@ namespace KGnEflujBD
             catch (System.TimeoutException e1)
             {
 
-                // Same single retry as for connection failures.
-                InicializaServer();//Restablecer la comunicación
-
-                var var_in = (object[])pDataIN;
-                object[] var_out;
-                var EjecutarSQL = this.com.EjecutarSQL(var_in, out var_out, out pStError);
-                //***************************************************************
-                //Datos para salida del dll
-                pDataOUT = var_out;
-                return EjecutarSQL;
+                // Timeouts are not retried: the server may still be running the statement.
+                throw new COMException(e1.GetType().FullName + "  " + this.Message);
             }
             catch (Exception e)
             {
@@ -651,7 +644,7 @@ namespace KGnEflujBD
             {
                 // The channel proxy is cast to IClientChannel to reach its state. A faulted
                 // channel is aborted because closing a faulted WCF channel throws. Any other state
-                // is closed normally.
+                // is closed normally, and aborted if the close fails.
                 var channel = (IClientChannel)this.com;
                 if (channel.State == System.ServiceModel.CommunicationState.Faulted)
                 {
@@ -659,7 +652,18 @@ namespace KGnEflujBD
                 }
                 else
                 {
-                    channel.Close();
+                    try
+                    {
+                        channel.Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        channel.Abort();
+                    }
+                    catch (System.TimeoutException)
+                    {
+                        channel.Abort();
+                    }
                 }
             }
         }

@@ -93,6 +93,10 @@ namespace KGnEflujBD.Tests
             object pars = "";
             gateway.AS_Execute("Clientes", "DELETE", ref pars, ref owner);
             Assert.Equal("executed DELETE", pars);
+
+            LoginAndRestartServer("ana");
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => gateway.AS_ApplyUpdates("Clientes", new byte[3], 0, out count, ref owner)).Message);
+            Assert.Equal(1, StandInAppServer.Lines.Count(line => line.StartsWith("AS_ApplyUpdates")));
         }
 
         [Fact]
@@ -148,6 +152,10 @@ namespace KGnEflujBD.Tests
             Assert.Equal(0, gateway.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
             Assert.Equal("", error);
+
+            LoginAndRestartServer("ana");
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => gateway.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+            Assert.Equal(1, StandInAppServer.Lines.Count(line => line.StartsWith("EjecutarSQL")));
         }
 
         [Fact]
@@ -206,11 +214,7 @@ namespace KGnEflujBD.Tests
             object pars = 5;
             LoginAndRestartServer("ana");
             Assert.Equal("Clientes:q:5", gateway.AS_GetRecords("Clientes", -1, out count, 0, "q", ref pars, ref owner));
-            LoginAndRestartServer("ana");
-            Assert.Equal(DBNull.Value, gateway.AS_ApplyUpdates("Clientes", new byte[1], 0, out count, ref owner));
-            LoginAndRestartServer("ana");
-            Assert.Equal(0, gateway.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal(6, StandInAppServer.Lines.Count(line => line == "ProgramLogin ana,clave"));
+            Assert.Equal(2, StandInAppServer.Lines.Count(line => line == "ProgramLogin ana,clave"));
         }
 
         [Fact]
