@@ -14,7 +14,7 @@ namespace KGnEflujBD
     [ComVisible(true)]
     public interface IDataGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -51,8 +51,8 @@ namespace KGnEflujBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         #region IAppServer Members
 
@@ -307,7 +307,7 @@ namespace KGnEflujBD
             // saved address values before the login runs. The login is then replayed with the
             // input saved by the last ProgramLogin call. This only restores the session if
             // Set_Appserver and ProgramLogin have each run at least once on this instance.
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // A return of 1 is the only login result treated as failure, and the service's error
             // text becomes the COM error. A return of 0 from a connection or timeout failure
             // inside ProgramLogin does not throw here, so the caller goes on to its retry on the
@@ -327,11 +327,11 @@ namespace KGnEflujBD
         // '***************************************************************
         // 'Inicializa la comunicación WCF dynamico, sin depender de configuracion
         //***************************************************************
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
             // These values are kept so InicializaServer can rebuild the channel after a failure.
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
 
             // Each call aborts the current channel and replaces it with one from a new wrapper. The
             // service contract requires a session, so a new channel needs ProgramLogin again before
@@ -340,8 +340,8 @@ namespace KGnEflujBD
             {
                 ((IClientChannel)this.com).Abort();
             }
-            var factory = new ServiceWrapper<IKGnEflujWCF>(valueA, valueB);
-            this.com = factory.Channel;
+            var wrapper = new ServiceWrapper<IKGnEflujWCF>(host, port);
+            this.com = wrapper.Channel;
 
         }
 
