@@ -154,23 +154,23 @@ namespace KGnEflujBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] ws;
+            object[] var_in;
 
             // Any value other than DBNull must be an object[]. This cast is outside the try block,
             // so a wrong type throws InvalidCastException directly rather than a COMException.
             if (!(Data is DBNull))
             {
-                ws = (object[])Data;
+                var_in = (object[])Data;
             }
             else
             {
-                ws = new object[1];
-                ws[0] = "";
+                var_in = new object[1];
+                var_in[0] = "";
             }
 
             try
             {
-                return this.com.AS_DataRequest(ProviderName, ws);
+                return this.com.AS_DataRequest(ProviderName, var_in);
             }
             catch (FaultException e1)
             {
@@ -179,7 +179,7 @@ namespace KGnEflujBD
             catch (CommunicationException e1)
             {
                 InicializaServer();
-                return this.com.AS_DataRequest(ProviderName, ws);
+                return this.com.AS_DataRequest(ProviderName, var_in);
             }
             catch (System.TimeoutException e)
             {
@@ -361,11 +361,11 @@ namespace KGnEflujBD
                 //***************************************************************
                 var p_Data_inColeccion = (object[])p_data_in;
                 object[] OVarOut;
-                var ProgramLogin = this.com.ProgramLogin(p_Data_inColeccion, out OVarOut, out p_txtError);
+                var result = this.com.ProgramLogin(p_Data_inColeccion, out OVarOut, out p_txtError);
                 //***************************************************************
                 //Datos para salida del dll
                 p_data_out = OVarOut;
-                return ProgramLogin;
+                return result;
             }
             catch (FaultException e1)
             {
@@ -413,11 +413,11 @@ namespace KGnEflujBD
             try
             {
                 object[] var_out;
-                var _GnProcesos = this.com.Generic(var_in, out var_out);
+                var result = this.com.Generic(var_in, out var_out);
                 //***************************************************************
                 //Datos para salida del dll
                 pDataOUT = var_out;
-                return _GnProcesos;
+                return result;
             }
             catch (FaultException e1)
             {
@@ -600,11 +600,11 @@ namespace KGnEflujBD
             {
                 var var_in = (object[])pDataIN;
                 object[] var_out;
-                var EjecutarSQL = this.com.EjecutarSQL(var_in, out var_out, out pStError);
+                var result = this.com.EjecutarSQL(var_in, out var_out, out pStError);
                 //***************************************************************
                 //Datos para salida del dll
                 pDataOUT = var_out;
-                return EjecutarSQL;
+                return result;
             }
             catch (FaultException e1)
             {
@@ -620,11 +620,11 @@ namespace KGnEflujBD
 
                 var var_in = (object[])pDataIN;
                 object[] var_out;
-                var EjecutarSQL = this.com.EjecutarSQL(var_in, out var_out, out pStError);
+                var result = this.com.EjecutarSQL(var_in, out var_out, out pStError);
                 //***************************************************************
                 //Datos para salida del dll
                 pDataOUT = var_out;
-                return EjecutarSQL;
+                return result;
             }
             catch (System.TimeoutException e1)
             {
