@@ -538,16 +538,10 @@ namespace KGnEflujBD
         {
             try
             {
-                object[] var_in;
-                int _GnEfluj;
-               
-                    var_in = (object[])pDataIN;
-                    _GnEfluj = this.com.GenerarRMT(var_in);
-               
-
+                var var_in = (object[])pDataIN;
                 //***************************************************************
                 //Datos para salida del dll
-                return _GnEfluj;
+                return this.com.GenerarRMT(var_in);
             }
             catch (FaultException e1)
             {
